@@ -69,8 +69,9 @@ namespace BepInEx.Configuration
         // Only reads: a write here would wake the plugin's watcher again.
         public void Reload()
         {
+            string[] lines = File.ReadAllLines(configFilePath);
             Values = new();
-            foreach (string line in File.ReadAllLines(configFilePath))
+            foreach (string line in lines)
                 if (line.Split('=', 2, StringSplitOptions.TrimEntries) is [var key, var value])
                     Values[key] = value;
         }
