@@ -41,7 +41,7 @@ internal static class ComfortRadiusPatch
         else
             ComfortRadiusPlugin.Log.LogWarning(
                 $"Expected a single 10f in SE_Rested.GetNearbyComfortPieces, found {replaced}: " +
-                $"a game update may have changed the code, the mod needs checking.");
+                "a game update may have changed the code, the mod needs checking.");
 
         return code;
     }
